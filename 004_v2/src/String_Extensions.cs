@@ -11,6 +11,7 @@ using System.Net.Mail;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web;
+using DS.TypeExtensions.v2;
 
 public static class String_Extensions {
 
