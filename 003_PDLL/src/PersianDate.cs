@@ -386,14 +386,8 @@ namespace P_DLL
     {
       get
       {
-        var flagKabise = false;
-        // A plain remainder rule on the year alone: 1399 % 4 == 3 gives true and 1400 gives false.
-        // PersianCalendar is not consulted.
-        if (_Year % 4 == 3)
-        {
-          flagKabise = true;
-        }
-        return flagKabise;
+        // The same leap years that the constructors accept day 30 of month 12 in.
+        return new PersianCalendar().IsLeapYear(_Year);
       }
     }
 

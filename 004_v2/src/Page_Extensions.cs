@@ -34,14 +34,13 @@ public static class Page_Extensions
     }
 
     /// <summary>
-    /// The default is returned only if an exception is thrown; a missing key yields null rather
-    /// than iDefaultValue.
+    /// A missing key gives iDefaultValue, as with _Query_int and _ID.
     /// </summary>
     public static string _Query_Str(this System.Web.UI.Page iValue, string iName, string iDefaultValue = "")
     {
         try
         {
-            return iValue.Request.QueryString[iName];
+            return iValue.Request.QueryString[iName] ?? iDefaultValue;
         }
         catch
         {

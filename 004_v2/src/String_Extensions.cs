@@ -304,14 +304,14 @@ public static class String_Extensions {
     }
 
     /// <summary>
-    /// The assignment changes only the local copy of the string, so the caller's variable is not
-    /// changed.
+    /// Gives iDefault when the value is empty, else the value: x = x._If_Null("...").
     /// </summary>
-    public static void _If_Null(this string iThisValue, string iDefault) {
+    public static string _If_Null(this string iThisValue, string iDefault) {
         if (iThisValue._IsNull()) {
             iThisValue = iDefault;
         }
 
+        return iThisValue;
     }
 
     public static string _AND(this string iValue) {
@@ -984,12 +984,13 @@ public static class String_Extensions {
             return false;
         }
 
-        if (iThisValue.Length < 26) {
+        // An Iranian IBAN is exactly "IR" and 24 digits.
+        if (iThisValue.Length != 26) {
             return false;
         }
 
         // Only the first two characters may be letters, either case of "ir"; every later character
-        // must be a digit, and there is no upper length limit.
+        // must be a digit.
         if ((iThisValue[0].ToString() + iThisValue[1].ToString()).ToLower() != "ir") {
             return false;
         }

@@ -47,9 +47,8 @@ namespace DS.TypeExtensions.v2
                 lstResp.Add(new stcFileMIME() { MIME = "text/javascript", Extension = "js" });
                 lstResp.Add(new stcFileMIME() { MIME = "application/json", Extension = "json" });
                 lstResp.Add(new stcFileMIME() { MIME = "application/ld+json", Extension = "jsonld" });
-                // This entry holds both MIME types in one string joined by a non-breaking space,
-                // so an exact match against either single type never hits it.
-                lstResp.Add(new stcFileMIME() { MIME = "audio/midi\u00A0audio/x-midi", Extension = "mid" });
+                lstResp.Add(new stcFileMIME() { MIME = "audio/midi", Extension = "mid" });
+                lstResp.Add(new stcFileMIME() { MIME = "audio/x-midi", Extension = "mid" });
                 lstResp.Add(new stcFileMIME() { MIME = "video/mpeg", Extension = "mpeg" });
                 lstResp.Add(new stcFileMIME() { MIME = "application/vnd.apple.installer+xml", Extension = "mpkg" });
                 lstResp.Add(new stcFileMIME() { MIME = "application/vnd.oasis.opendocument.presentation", Extension = "odp" });
@@ -401,17 +400,17 @@ namespace DS.TypeExtensions.v2
                 newGraphic.Dispose();
 
                 var strThisPhoto = imgResizedPhoto;
-                // A failed write is swallowed here, so the method still returns true even when no
-                // file was written.
+                // A failed write gives false, after both images are disposed.
+                bool isSaved = true;
                 try
                 {
                     strThisPhoto.Save(iPath);
                 }
-                catch { }
+                catch { isSaved = false; }
                 strThisPhoto.Dispose();
                 iOrginalImage.Dispose();
 
-                return true;
+                return isSaved;
             }
             catch
             {

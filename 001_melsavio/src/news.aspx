@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="news.aspx.cs" Inherits="melsavio.news" %>
