@@ -28,6 +28,8 @@ class Program
         foreach (var person in Db("SELECT ID, Name FROM People ORDER BY ID").Get_List<Person>())
             Console.WriteLine("Get_List<Person>: " + person.ID + " [" + person.Name + "]");
         Console.WriteLine("Get_Value_Int: " + Db("SELECT COUNT(*) FROM People").Get_Value_Int());
+        dbObject.Default_dbConnection = "Data Source=127.0.0.1,14331;User ID=example;Password=example";
+        Console.WriteLine("dbObject.Get_Int: " + dbObject.Get_Int("SELECT COUNT(*) FROM People"));
         var page = Db("SELECT Name FROM People ORDER BY ID");
         page.Paging_ByOFFSET(3, 2, 4);
         Console.WriteLine("Paging_ByOFFSET(3, 2, 4): " + string.Join(", ", page.Get_List_String()));

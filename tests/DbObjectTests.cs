@@ -133,6 +133,26 @@ public class DbObjectTests
     }
 
     [Fact]
+    public void P2_StaticHelpers_ReadThroughDefault_dbConnection()
+    {
+        var table = NewTable();
+        Add(table, "Ali");
+        Add(table, "Sara");
+        var old = dbObject.Default_dbConnection;
+        dbObject.Default_dbConnection = dbTools.Global_dbConnection;
+        try
+        {
+            Assert.Equal(2, dbObject.Get_Int("SELECT COUNT(*) FROM " + table));
+            Assert.Equal("Sara", dbObject.Get_String("SELECT Name FROM " + table + " WHERE ID = 2"));
+            Assert.Equal("Ali", dbObject.Get<Person>("SELECT ID, Name FROM " + table + " WHERE ID = @ID", new List<(string, object)> { ("ID", 1) }).Name);
+        }
+        finally
+        {
+            dbObject.Default_dbConnection = old;
+        }
+    }
+
+    [Fact]
     public void P2_Get_ScopeIdentity_GivesTheNewRowsID()
     {
         var table = NewTable();

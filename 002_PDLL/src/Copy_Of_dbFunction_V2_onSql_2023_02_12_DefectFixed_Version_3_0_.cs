@@ -78,7 +78,12 @@ namespace P_DLL
 
 
 
-        private string _pdbConnection = "";
+        /// <summary>
+        /// The connection every new dbObject starts from, as the static Get, Get_Int and
+        /// Get_String do; a dbConnection set on an instance afterwards still wins.
+        /// </summary>
+        public static string Default_dbConnection { get; set; } = "";
+        private string _pdbConnection = Default_dbConnection;
         public string dbConnection
         {
             get
