@@ -11,9 +11,11 @@ class Program
         public string Name { get; set; }
     }
 
+    const string Connection = "Data Source=127.0.0.1,14331;User ID=example;Password=example";
+
     static dbObject Db(string sql)
     {
-        return new dbObject(sql) { dbConnection = "Data Source=127.0.0.1,14331;User ID=example;Password=example" };
+        return new dbObject(sql) { dbConnection = Connection };
     }
 
     static void Main()
@@ -28,7 +30,7 @@ class Program
         foreach (var person in Db("SELECT ID, Name FROM People ORDER BY ID").Get_List<Person>())
             Console.WriteLine("Get_List<Person>: " + person.ID + " [" + person.Name + "]");
         Console.WriteLine("Get_Value_Int: " + Db("SELECT COUNT(*) FROM People").Get_Value_Int());
-        dbObject.Default_dbConnection = "Data Source=127.0.0.1,14331;User ID=example;Password=example";
+        dbObject.Default_dbConnection = Connection;
         Console.WriteLine("dbObject.Get_Int: " + dbObject.Get_Int("SELECT COUNT(*) FROM People"));
         var page = Db("SELECT Name FROM People ORDER BY ID");
         page.Paging_ByOFFSET(3, 2, 4);
