@@ -17,6 +17,7 @@ public class DbObjectTests
         public int ID { get; set; }
         public string Name { get; set; }
         public Address Home { get; set; }
+        public Person Parent { get; set; }
     }
 
     public class Address
@@ -102,6 +103,7 @@ public class DbObjectTests
 
         Assert.Equal(new[] { "Ali", "Sara" }, people.Select(p => p.Name));
         Assert.Equal(new[] { "Tehran", "Shiraz" }, people.Select(p => p.Home.City));
+        Assert.All(people, p => Assert.Null(p.Parent));
         Assert.Equal("Sara", new dbTools("SELECT ID, Name FROM " + table + " WHERE ID = 2").Get_Item<Person>().Name);
         Assert.Null(new dbTools("SELECT ID, Name FROM " + table + " WHERE ID = 2").Get_Item<Person>().Home);
         Assert.Equal(0, new dbTools("SELECT ID, Name FROM " + table + " WHERE ID = 9").Get_Item<Person>().ID);
@@ -182,7 +184,7 @@ public class DbObjectTests
     [Theory]
     [InlineData(10, 3, 25, 25, 5)]
     [InlineData(10, 2, 25, 20, 10)]
-    [InlineData(10, 5, 40, 40, 0)]
+    [InlineData(10, 5, 40, 40, 10)]
     public void P3_AddParameter_Paging_Figures(int size, int page, int rows, int psc, int ps)
     {
         var db = new dbTools("SELECT @PSC AS PSC, @PS AS PS");
@@ -194,7 +196,7 @@ public class DbObjectTests
     [Theory]
     [InlineData(10, 3, 25, 20)]
     [InlineData(10, 9, 25, 20)]
-    [InlineData(10, 9, 30, 30)]
+    [InlineData(10, 9, 30, 20)]
     public void P3_AddParameter_Paging_ByOFFSET_StartRow(int size, int page, int rows, int start)
     {
         var db = new dbTools("SELECT @PSC AS PSC, @PS AS PS");

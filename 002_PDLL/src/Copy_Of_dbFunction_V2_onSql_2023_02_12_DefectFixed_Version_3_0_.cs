@@ -212,9 +212,9 @@ namespace P_DLL
             if (PSC > iRowCount)
             {
                 PSC = iRowCount;
-                // When the row count is an exact multiple of the page size this gives 0. Example:
-                // size 10, page 5, 40 rows gives PS 0.
-                PS = iRowCount % iPageSize;
+                // The last page's size, a full page when the row count is an exact multiple of the
+                // page size. Example: size 10, page 5, 40 rows gives PS 10.
+                PS = (iRowCount - 1) % iPageSize + 1;
             }
             AddParameter("PSC", PSC);
             AddParameter("PS", PS);
@@ -225,10 +225,10 @@ namespace P_DLL
             int startRow = ((iPageCurrent - 1) * iPageSize);
             if (startRow >= iRowCount)
             {
-                // A start past the end is moved to the last multiple of the page size. Example:
-                // size 10, 25 rows, page 9 gives 20, so the final partial page is shown. With 30
-                // rows it gives 30, which returns no rows.
-                startRow = (iRowCount / iPageSize) * iPageSize;
+                // A start past the end is moved to the start of the last page. Example: size 10,
+                // 25 rows, page 9 gives 20, so the final partial page is shown. With 30 rows it
+                // gives 20 as well.
+                startRow = ((iRowCount - 1) / iPageSize) * iPageSize;
             }
             AddParameter("PSC", startRow);
             AddParameter("PS", iPageSize);
@@ -564,9 +564,10 @@ namespace P_DLL
         /// <summary>
         /// Each public property of iType is filled from the row column with the same name. If that
         /// fails, a property whose type is not in the System namespace is filled recursively from
-        /// the same row.
+        /// the same row, unless that type is already being filled from it (iOpenTypes), as a
+        /// property of the class's own type is.
         /// </summary>
-        private object DataRow_to_Object_Singel(Type iType, DataRow iDr)
+        private object DataRow_to_Object_Singel(Type iType, DataRow iDr, List<Type> iOpenTypes = null)
         {
             if (iDr == null)
                 return null;
@@ -581,6 +582,7 @@ namespace P_DLL
                 return null;
             }
 
+            iOpenTypes = new List<Type>(iOpenTypes ?? new List<Type>()) { iType };
             bool IsSetUp = false;
             foreach (PropertyInfo Pi in oReturn.GetType().GetProperties())
             {
@@ -597,11 +599,11 @@ namespace P_DLL
                 }
                 // Matches by type name prefix, so a user type in a namespace starting with
                 // "System." is never recursed into.
-                if (Pi.PropertyType.IsClass && Pi.PropertyType.ToString().ToLower().IndexOf("system.") != 0)
+                if (Pi.PropertyType.IsClass && Pi.PropertyType.ToString().ToLower().IndexOf("system.") != 0 && !iOpenTypes.Contains(Pi.PropertyType))
                 {
                     try
                     {
-                        iType.GetProperty(Pi.Name).SetValue(oReturn, DataRow_to_Object_Singel(Pi.PropertyType, iDr), null);
+                        iType.GetProperty(Pi.Name).SetValue(oReturn, DataRow_to_Object_Singel(Pi.PropertyType, iDr, iOpenTypes), null);
                         IsSetUp = true;
                     }
                     catch 
