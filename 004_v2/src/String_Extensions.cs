@@ -740,7 +740,8 @@ public static class String_Extensions {
         int checkNumber = int.Parse(iValue[10].ToString());
 
         // The tenth digit plus two is added on every pass of the loop, once for each of the ten
-        // digits, and not just once.
+        // digits. By 11 that leaves the same remainder as adding it to each digit before weighting,
+        // since ten times and 230 times it (the ten weights' sum) differ by 220, a multiple of 11.
         int sum = int.Parse(iValue[9].ToString()) + 2;
 
         int[] coeffs = new int[]{
@@ -938,7 +939,9 @@ public static class String_Extensions {
         iThisValue = iThisValue + " ";
 
         // حذف فاصله های اضافی
-        iThisValue = iThisValue.Replace("  ", " ");
+        while (iThisValue.Contains("  ")) {
+            iThisValue = iThisValue.Replace("  ", " ");
+        }
 
         int wRes = 0;
         foreach (char iChar in iThisValue) {

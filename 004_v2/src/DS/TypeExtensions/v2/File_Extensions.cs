@@ -242,9 +242,9 @@ namespace DS.TypeExtensions.v2
                 string myStr = iBase64.Split(',')[0];
                 foreach (var i in _FileMIME_List)
                 {
-                    // Contains is a substring test, so list order matters: an earlier entry that
-                    // is a prefix of a later one would win.
-                    if (myStr.Contains(i.MIME))
+                    // The MIME must end where the header's type ends, at a ';' or the comma, so
+                    // "video/3gpp" does not match "video/3gpp2".
+                    if ((myStr + ";").Contains(i.MIME + ";"))
                         return i.Extension;
                 }
             }
@@ -340,6 +340,8 @@ namespace DS.TypeExtensions.v2
         /// </summary>
         public static bool _File_Image_Save(this System.Drawing.Image iOrginalImage, string iPath, int iMaxDimension = 0, string iWatherMarkPath = "")
         {
+            System.Drawing.Bitmap imgResizedPhoto = null;
+            System.Drawing.Graphics newGraphic = null;
             try
             {
                 if (!iPath._Directory_Exists())
@@ -378,9 +380,9 @@ namespace DS.TypeExtensions.v2
 
 
                 // Drawing into a new bitmap also drops the source's format and metadata; the file
-                // is written in PNG encoding by Save(path) whatever its extension.
-                var imgResizedPhoto = new System.Drawing.Bitmap(width, height);
-                var newGraphic = System.Drawing.Graphics.FromImage(imgResizedPhoto);
+                // is written in the encoding its extension names, PNG for any other.
+                imgResizedPhoto = new System.Drawing.Bitmap(width, height);
+                newGraphic = System.Drawing.Graphics.FromImage(imgResizedPhoto);
                 newGraphic.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.High;
                 newGraphic.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
                 newGraphic.DrawImage(iOrginalImage, 0, 0, width, height);
@@ -404,7 +406,11 @@ namespace DS.TypeExtensions.v2
                 bool isSaved = true;
                 try
                 {
-                    strThisPhoto.Save(iPath);
+                    string strExtension = iPath._File_GetExtension_ByFileName();
+                    strThisPhoto.Save(iPath, strExtension == "jpg" || strExtension == "jpeg" ? System.Drawing.Imaging.ImageFormat.Jpeg
+                        : strExtension == "gif" ? System.Drawing.Imaging.ImageFormat.Gif
+                        : strExtension == "bmp" ? System.Drawing.Imaging.ImageFormat.Bmp
+                        : System.Drawing.Imaging.ImageFormat.Png);
                 }
                 catch { isSaved = false; }
                 strThisPhoto.Dispose();
@@ -414,6 +420,10 @@ namespace DS.TypeExtensions.v2
             }
             catch
             {
+                // A failure before the write, such as a missing watermark file, still releases the
+                // new bitmap and its graphics.
+                newGraphic?.Dispose();
+                imgResizedPhoto?.Dispose();
                 return false;
             }
         }
