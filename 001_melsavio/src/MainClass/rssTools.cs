@@ -40,7 +40,8 @@ namespace melsavio.MainClass
                                 title = item.Title?.Text ?? "",
                                 link = item.Links.FirstOrDefault()?.Uri.ToString() ?? "",
                                 summary = item.Summary?.Text ?? "",
-                                publish = item.PublishDate.UtcDateTime
+                                // An item without a publish date is given the time it is read.
+                                publish = item.PublishDate == DateTimeOffset.MinValue ? DateTime.UtcNow : item.PublishDate.UtcDateTime
                             });
                         }
                     }
