@@ -130,6 +130,13 @@ public class DbObjectTests
         Assert.True(read.Get_Value_Bool("Active"));
         Assert.Equal(12.5m, read.Get_Value_Decimal("Score"));
         Assert.Null(read.Get_Value("Missing"));
+        // No row keeps each getter's own default.
+        var none = new dbTools("SELECT ID, Born, Active, Score, Big FROM " + table + " WHERE ID = 9");
+        Assert.Equal(-1, none.Get_Value_Int());
+        Assert.Equal(-1L, none.Get_Value_Int64("Big"));
+        Assert.Null(none.Get_Value_DateTime("Born"));
+        Assert.Null(none.Get_Value_Bool("Active"));
+        Assert.Null(none.Get_Value_Decimal("Score"));
         Assert.Equal(new List<int> { 1 }, new dbTools("SELECT ID FROM " + table).Get_List_Int());
         Assert.Equal(new List<long> { 5000000000L }, new dbTools("SELECT Big FROM " + table).Get_List_Int64());
     }

@@ -458,7 +458,10 @@ namespace P_DLL
             int xReturn = -1;
             try
             {
-                xReturn = Convert.ToInt32(Get_Value(iColumnName));
+                // Get_Value gives null for no row or a failure, which keeps the default above.
+                object xValue = Get_Value(iColumnName);
+                if (xValue != null)
+                    xReturn = Convert.ToInt32(xValue);
             }
             catch
             {
@@ -471,7 +474,9 @@ namespace P_DLL
             Int64 xReturn = -1;
             try
             {
-                xReturn = Convert.ToInt64(Get_Value(iColumnName));
+                object xValue = Get_Value(iColumnName);
+                if (xValue != null)
+                    xReturn = Convert.ToInt64(xValue);
             }
             catch
             {
@@ -495,7 +500,9 @@ namespace P_DLL
             DateTime? xReturn = null;
             try
             {
-                xReturn = Convert.ToDateTime(Get_Value(iColumnName));
+                object xValue = Get_Value(iColumnName);
+                if (xValue != null)
+                    xReturn = Convert.ToDateTime(xValue);
             }
             catch
             {
@@ -509,7 +516,9 @@ namespace P_DLL
             {
                 // Because Get_Value returns a string, the only text that converts is "True" or
                 // "False" (in any case). A bit column gives those strings.
-                xReturn = Convert.ToBoolean(Get_Value(iColumnName));
+                object xValue = Get_Value(iColumnName);
+                if (xValue != null)
+                    xReturn = Convert.ToBoolean(xValue);
             }
             catch
             {
@@ -521,7 +530,9 @@ namespace P_DLL
             decimal? xReturn = null;
             try
             {
-                xReturn = Convert.ToDecimal(Get_Value(iColumnName));
+                object xValue = Get_Value(iColumnName);
+                if (xValue != null)
+                    xReturn = Convert.ToDecimal(xValue);
             }
             catch
             {
