@@ -784,13 +784,13 @@ namespace P_DLL
                 {
                     // The writer is not disposed if WriteLine throws, so the file can stay open
                     // until finalisation.
-                    System.IO.StreamWriter StreamReader = f.AppendText();
+                    System.IO.StreamWriter Writer = f.AppendText();
                     string strDateLine = StrDate();
                     strDateLine += "   " + iMessage;
-                    StreamReader.WriteLine(strDateLine);
-                    StreamReader.WriteLine(iCommandText);
-                    StreamReader.WriteLine("----------------------------------------");
-                    StreamReader.Close();
+                    Writer.WriteLine(strDateLine);
+                    Writer.WriteLine(iCommandText);
+                    Writer.WriteLine("----------------------------------------");
+                    Writer.Close();
                     f = null;
                     return true;
                 }

@@ -320,96 +320,96 @@ public static class Object_Extensions
     {
       try
       {
-        var xType1 = xItem.PropertyType;
+        var xPropertyType = xItem.PropertyType;
 
 
-        if (xType1 == typeof(string))
+        if (xPropertyType == typeof(string))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, "", null);
 
         }
-        else if (xType1 == typeof(int))
+        else if (xPropertyType == typeof(int))
         {
           // -1 marks "not supplied", because _ToUrl never writes values of 0 or below.
           xType.GetProperty(xItem.Name).SetValue(xValue, -1, null);
 
         }
-        else if (xType1 == typeof(int?))
+        else if (xPropertyType == typeof(int?))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, null, null);
 
         }
-        else if (xType1 == typeof(long))
+        else if (xPropertyType == typeof(long))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, -1, null);
 
         }
-        else if (xType1 == typeof(long?))
+        else if (xPropertyType == typeof(long?))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, null, null);
 
         }
-        else if (xType1 == typeof(decimal))
+        else if (xPropertyType == typeof(decimal))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, (decimal)(-1), null);
         }
-        else if (xType1 == typeof(decimal?))
+        else if (xPropertyType == typeof(decimal?))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, null, null);
         }
-        else if (xType1 == typeof(bool))
+        else if (xPropertyType == typeof(bool))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, false, null);
 
         }
-        else if (xType1 == typeof(bool?))
+        else if (xPropertyType == typeof(bool?))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, null, null);
 
         }
-        else if (xType1 == typeof(DateTime))
+        else if (xPropertyType == typeof(DateTime))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, DateTime.MinValue, null);
 
         }
-        else if (xType1 == typeof(DateTime?))
+        else if (xPropertyType == typeof(DateTime?))
         {
           xType.GetProperty(xItem.Name).SetValue(xValue, null, null);
 
         }
-        else if (xType1 == typeof(int[]))
+        else if (xPropertyType == typeof(int[]))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, new int[] { }, null);
 
         }
-        else if (xType1 == typeof(List<int>))
+        else if (xPropertyType == typeof(List<int>))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, new List<int>(), null);
 
         }
-        else if (xType1 == typeof(long[]))
+        else if (xPropertyType == typeof(long[]))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, new long[] { }, null);
 
         }
-        else if (xType1 == typeof(List<long>))
+        else if (xPropertyType == typeof(List<long>))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, new List<long>(), null);
 
         }
-        else if (xType1 == typeof(string[]))
+        else if (xPropertyType == typeof(string[]))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, new string[] { }, null);
 
         }
-        else if (xType1 == typeof(List<string>))
+        else if (xPropertyType == typeof(List<string>))
         {
 
           xType.GetProperty(xItem.Name).SetValue(xValue, new List<string>(), null);
@@ -454,56 +454,56 @@ public static class Object_Extensions
           }
           // An unknown name throws a NullReferenceException here, and the outer catch skips that
           // pair.
-          var xProperty = xType.GetProperty(xName).PropertyType;
+          var xPropertyType = xType.GetProperty(xName).PropertyType;
 
 
-          if (xProperty == typeof(string))
+          if (xPropertyType == typeof(string))
           {
             xType.GetProperty(xName).SetValue(xValue, xV._GetUrl(false), null);
 
           }
 
-          else if (xProperty == typeof(int))
+          else if (xPropertyType == typeof(int))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToInt32(xV), null);
 
           }
-          else if (xProperty == typeof(int?))
+          else if (xPropertyType == typeof(int?))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToInt32(xV), null);
 
           }
-          else if (xProperty == typeof(long))
+          else if (xPropertyType == typeof(long))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToInt64(xV), null);
 
           }
-          else if (xProperty == typeof(long?))
+          else if (xPropertyType == typeof(long?))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToInt64(xV), null);
 
           }
-          else if (xProperty == typeof(decimal))
+          else if (xPropertyType == typeof(decimal))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToDecimal(xV), null);
 
           }
-          else if (xProperty == typeof(decimal?))
+          else if (xPropertyType == typeof(decimal?))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToDecimal(xV), null);
 
           }
-          else if (xProperty == typeof(bool))
+          else if (xPropertyType == typeof(bool))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToBoolean(xV), null);
 
           }
-          else if (xProperty == typeof(bool?))
+          else if (xPropertyType == typeof(bool?))
           {
             xType.GetProperty(xName).SetValue(xValue, Convert.ToBoolean(xV), null);
 
           }
-          else if (xProperty == typeof(DateTime))
+          else if (xPropertyType == typeof(DateTime))
           {
             try
             {
@@ -517,12 +517,12 @@ public static class Object_Extensions
             }
 
           }
-          else if (xProperty == typeof(DateTime?))
+          else if (xPropertyType == typeof(DateTime?))
           {
             xType.GetProperty(xName).SetValue(xValue, xV._DateTime_FromUrl(), null);
 
           }
-          else if (xProperty == typeof(int[]))
+          else if (xPropertyType == typeof(int[]))
           {
             var t = new List<int>();
 
@@ -552,7 +552,7 @@ public static class Object_Extensions
 
 
           }
-          else if (xProperty == typeof(List<int>))
+          else if (xPropertyType == typeof(List<int>))
           {
             var t = new List<int>();
 
@@ -580,7 +580,7 @@ public static class Object_Extensions
 
 
           }
-          else if (xProperty == typeof(long[]))
+          else if (xPropertyType == typeof(long[]))
           {
             var t = new List<long>();
 
@@ -608,7 +608,7 @@ public static class Object_Extensions
 
 
           }
-          else if (xProperty == typeof(List<long>))
+          else if (xPropertyType == typeof(List<long>))
           {
             var t = new List<long>();
 
@@ -636,7 +636,7 @@ public static class Object_Extensions
 
 
           }
-          else if (xProperty == typeof(string[]))
+          else if (xPropertyType == typeof(string[]))
           {
             var t = new List<string>();
 
@@ -664,7 +664,7 @@ public static class Object_Extensions
 
 
           }
-          else if (xProperty == typeof(List<string>))
+          else if (xPropertyType == typeof(List<string>))
           {
             var t = new List<string>();
 
@@ -695,20 +695,20 @@ public static class Object_Extensions
           else
           {
             //??? ?? ??? ??? ??????
-            var xV0 = true;
+            var xIsEnum = true;
             try
             {
               // A failed enum parse falls back to assigning the text. For a property that is not a
               // string, that assignment also throws and the pair is skipped.
-              xType.GetProperty(xName).SetValue(xValue, Enum.Parse(xProperty, xV), null);
+              xType.GetProperty(xName).SetValue(xValue, Enum.Parse(xPropertyType, xV), null);
 
 
             }
             catch
             {
-              xV0 = false;
+              xIsEnum = false;
             }
-            if (xV0 == false)
+            if (xIsEnum == false)
             {
               xType.GetProperty(xName).SetValue(xValue, xV._GetUrl(false), null);
             }

@@ -582,17 +582,17 @@ public static class String_Extensions {
     }
 
     public static string _GetPlainText(this string iStr) {
-        string newStr2 = iStr;
+        string newStr = iStr;
 
         //به خاطر استفاده از تگ بدون تگ پایانی در ویرایشگر این مسئله حل می‌شود
-        newStr2 = newStr2.Replace(">", "> ");
-        newStr2 = newStr2.Replace("<", " <");
+        newStr = newStr.Replace(">", "> ");
+        newStr = newStr.Replace("<", " <");
 
         try {
             var doc = new HtmlDocument();
-            doc.LoadHtml(newStr2);
-            newStr2 = doc.DocumentNode.InnerText;
-            return newStr2;
+            doc.LoadHtml(newStr);
+            newStr = doc.DocumentNode.InnerText;
+            return newStr;
         }
         catch {
         }
@@ -900,7 +900,7 @@ public static class String_Extensions {
             //برگه هشتگ
             if (txt[i] == '#') {
 
-                string wTxt2 = "";
+                string wHashTag = "";
                 // The hashtag runs to the next space or the end of the text; the space itself is
                 // skipped and replaced by the one written after the link.
                 while (i < txt.Length) {
@@ -908,14 +908,14 @@ public static class String_Extensions {
                         break;
                     }
 
-                    wTxt2 = wTxt2 + txt[i];
+                    wHashTag = wHashTag + txt[i];
                     i++;
                 }
 
                 //' سئو و الگو هشتگ - این مورد قابل تغییر به دلخواه هست
                 wHoldStr = wHoldStr
-                    + "<a href=\"" + iUrl + wTxt2.Substring(1)
-                    + "\" target=\"_blank\">" + wTxt2 + "</a> ";
+                    + "<a href=\"" + iUrl + wHashTag.Substring(1)
+                    + "\" target=\"_blank\">" + wHashTag + "</a> ";
             }
             //متن معمولی
             else {
