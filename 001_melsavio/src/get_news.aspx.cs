@@ -66,11 +66,6 @@ namespace melsavio
             var httpRequest = new HttpRequestMessage(HttpMethod.Get, iUrl);
 
             var result = httpClient.SendAsync(httpRequest).Result;
-            if (result.StatusCode != System.Net.HttpStatusCode.OK)
-            {
-                var exceptionMsg = new Exception(result.StatusCode.ToString());
-
-            }
             result.EnsureSuccessStatusCode();
 
             string responseContent = result.Content.ReadAsStringAsync().Result;

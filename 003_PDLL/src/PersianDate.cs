@@ -523,8 +523,7 @@ namespace P_DLL
       get
       {
         // Uses local time from DateTime.Now, not UTC.
-        var _PersainDate = new PersianDate(DateTime.Now);
-        return _PersainDate;
+        return new PersianDate(DateTime.Now);
       }
     }
 

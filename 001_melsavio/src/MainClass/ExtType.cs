@@ -15,11 +15,11 @@ namespace melsavio.MainClass
             // the server culture.
             try
             {
-                return DateTime.Parse(iValue.Request.QueryString[(iName)]);
+                return DateTime.Parse(iValue.Request.QueryString[iName]);
             }
             catch
             {
-                return (DateTime?)null;
+                return null;
             }
         }
     }

@@ -401,19 +401,18 @@ namespace DS.TypeExtensions.v2
                 }
                 newGraphic.Dispose();
 
-                var strThisPhoto = imgResizedPhoto;
                 // A failed write gives false, after both images are disposed.
                 bool isSaved = true;
                 try
                 {
                     string strExtension = iPath._File_GetExtension_ByFileName();
-                    strThisPhoto.Save(iPath, strExtension == "jpg" || strExtension == "jpeg" ? System.Drawing.Imaging.ImageFormat.Jpeg
+                    imgResizedPhoto.Save(iPath, strExtension == "jpg" || strExtension == "jpeg" ? System.Drawing.Imaging.ImageFormat.Jpeg
                         : strExtension == "gif" ? System.Drawing.Imaging.ImageFormat.Gif
                         : strExtension == "bmp" ? System.Drawing.Imaging.ImageFormat.Bmp
                         : System.Drawing.Imaging.ImageFormat.Png);
                 }
                 catch { isSaved = false; }
-                strThisPhoto.Dispose();
+                imgResizedPhoto.Dispose();
                 iOrginalImage.Dispose();
 
                 return isSaved;
