@@ -9,7 +9,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// P1–P4 of dbObject through dbTools, against the SQL Server stand-in that test.sh starts.
+// dbObject through dbTools, against the SQL Server stand-in that test.sh starts.
 public class DbObjectTests
 {
     public class Person
@@ -41,7 +41,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P1_Run_StoresParametersWithPersianLettersTrimmed()
+    public void Run_StoresParametersWithPersianLettersTrimmed()
     {
         var table = NewTable();
         Add(table, "  علي كريمي  ");
@@ -50,7 +50,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P1_CommandText_WithoutSpace_IsProcedure_WithSpace_IsSql()
+    public void CommandText_WithoutSpace_IsProcedure_WithSpace_IsSql()
     {
         Assert.Equal(dbObject.SqlSP.SP, new dbTools("News_Add").CommandType);
         Assert.Equal(dbObject.SqlSP.SQL, new dbTools("SELECT 1").CommandType);
@@ -59,7 +59,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P1_ParameterKinds_NormaliseEscapeAndKeepMarkup()
+    public void ParameterKinds_NormaliseEscapeAndKeepMarkup()
     {
         var table = NewTable();
         var db = new dbTools("INSERT INTO " + table + " (Name, City) VALUES (@Name, @City)");
@@ -78,7 +78,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P1_ClearParameters_LetsTheCommandRunAgain()
+    public void ClearParameters_LetsTheCommandRunAgain()
     {
         var table = NewTable();
         var db = new dbTools("INSERT INTO " + table + " (Name) VALUES (@Name)");
@@ -93,7 +93,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P2_Get_List_MapsColumnsAndNestedObjects()
+    public void Get_List_MapsColumnsAndNestedObjects()
     {
         var table = NewTable();
         Add(table, "Ali", "Tehran");
@@ -111,7 +111,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P2_Get_Value_ReadsEachType()
+    public void Get_Value_ReadsEachType()
     {
         var table = NewTable();
         var db = new dbTools("INSERT INTO " + table + " (Name, Born, Active, Score, Big) VALUES (@Name, @Born, @Active, @Score, @Big)");
@@ -142,7 +142,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P2_StaticHelpers_ReadThroughDefault_dbConnection()
+    public void StaticHelpers_ReadThroughDefault_dbConnection()
     {
         var table = NewTable();
         Add(table, "Ali");
@@ -162,7 +162,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P2_Get_ScopeIdentity_GivesTheNewRowsID()
+    public void Get_ScopeIdentity_GivesTheNewRowsID()
     {
         var table = NewTable();
         Add(table, "a");
@@ -174,7 +174,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P3_Paging_ByOFFSET_ReadsTheRequestedPage()
+    public void Paging_ByOFFSET_ReadsTheRequestedPage()
     {
         var table = NewTable();
         for (int i = 1; i <= 25; i++) Add(table, "n" + i);
@@ -192,7 +192,7 @@ public class DbObjectTests
     [InlineData(10, 3, 25, 25, 5)]
     [InlineData(10, 2, 25, 20, 10)]
     [InlineData(10, 5, 40, 40, 10)]
-    public void P3_AddParameter_Paging_Figures(int size, int page, int rows, int psc, int ps)
+    public void AddParameter_Paging_Figures(int size, int page, int rows, int psc, int ps)
     {
         var db = new dbTools("SELECT @PSC AS PSC, @PS AS PS");
         db.AddParameter_Paging(size, page, rows);
@@ -204,7 +204,7 @@ public class DbObjectTests
     [InlineData(10, 3, 25, 20)]
     [InlineData(10, 9, 25, 20)]
     [InlineData(10, 9, 30, 20)]
-    public void P3_AddParameter_Paging_ByOFFSET_StartRow(int size, int page, int rows, int start)
+    public void AddParameter_Paging_ByOFFSET_StartRow(int size, int page, int rows, int start)
     {
         var db = new dbTools("SELECT @PSC AS PSC, @PS AS PS");
         db.AddParameter_Paging_ByOFFSET(size, page, rows);
@@ -213,7 +213,7 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P4_FailedCommand_IsLoggedInTheDaysFile_AndGivesNullOrFalse()
+    public void FailedCommand_IsLoggedInTheDaysFile_AndGivesNullOrFalse()
     {
         var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         var select = new dbTools("SELECT * FROM No_Such_Table") { FileForSaveMessage = folder };
@@ -230,14 +230,14 @@ public class DbObjectTests
     }
 
     [Fact]
-    public void P4_FailedCommand_WithoutLogFolder_Throws()
+    public void FailedCommand_WithoutLogFolder_Throws()
     {
         Assert.Throws<SqlException>(() => new dbTools("SELECT * FROM No_Such_Table").Select());
         Assert.Throws<SqlException>(() => new dbTools("UPDATE No_Such_Table SET A = 1").Run());
     }
 
     [Fact]
-    public void P4_ConnectionTest()
+    public void ConnectionTest()
     {
         Assert.True(new dbTools().ConnectionTest());
         Assert.False(new dbTools { dbConnection = "Data Source=127.0.0.1,1;Connect Timeout=2;User ID=a;Password=b" }.ConnectionTest());

@@ -10,7 +10,7 @@ using System.Web.Hosting;
 using System.Web.UI;
 using Xunit;
 
-// V1–V10: the extension methods of 004_v2 (and _Query_Date of 001).
+// The extension methods of 004_v2 (and _Query_Date of 001).
 public class ExtensionTests
 {
     public enum Colour { Red, Green }
@@ -27,7 +27,7 @@ public class ExtensionTests
         public Colour Colour { get; set; }
     }
 
-    // V4 and V6 make a web context, after which Mono's ConfigurationManager reads the site's
+    // The log and page tests make a web context, after which Mono's ConfigurationManager reads the site's
     // configuration, which a test run lacks: dbTools reads its "db" setting before that.
     static ExtensionTests()
     {
@@ -40,7 +40,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V1_ReadsNumbersFromPersianText()
+    public void ReadsNumbersFromPersianText()
     {
         Assert.Equal(1234, "۱,۲۳۴"._To_Int());
         Assert.Equal(-1, "x"._To_Int());
@@ -60,7 +60,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V2_ValidatesNamesMailAndPhone()
+    public void ValidatesNamesMailAndPhone()
     {
         Assert.True("abc-1"._Is_Name());
         Assert.False("ab c"._Is_Name());
@@ -78,7 +78,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V2_ValidatesCodesAndNumbers()
+    public void ValidatesCodesAndNumbers()
     {
         Assert.True("0000000019"._Is_NationalCode());
         Assert.False("0000000018"._Is_NationalCode());
@@ -94,7 +94,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V2_Is_IBAN_NeedsIRAnd24Digits()
+    public void Is_IBAN_NeedsIRAnd24Digits()
     {
         Assert.True(("IR" + new string('1', 24))._Is_IBAN());
         Assert.True(("ir" + new string('1', 24))._Is_IBAN());
@@ -104,7 +104,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V3_UrlText_RoundTrips()
+    public void UrlText_RoundTrips()
     {
         Assert.Equal("a%20b%2Bc", "a b/+c?"._ForUrl());
         Assert.Equal("a b+c", "a b/+c?"._ForUrl()._GetUrl());
@@ -119,7 +119,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V3_Markup_IsEscapedAndRestored()
+    public void Markup_IsEscapedAndRestored()
     {
         Assert.Equal("&lt;a href=&quot;x&quot;&gt;&amp;'", "<a href=\"x\">&'"._ForContent());
         Assert.Equal("&lt;b&gt;&#x27;", "<b>'"._CharacterSafe());
@@ -134,7 +134,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V3_TextIsShortenedCountedAndMasked()
+    public void TextIsShortenedCountedAndMasked()
     {
         Assert.Equal("hello ...", "hello world foo"._To_ShortText(8));
         Assert.Equal("helloworl", "helloworldfoo"._To_ShortText(9, false));
@@ -148,7 +148,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V3_SqlJoinersDefaultsAndHashes()
+    public void SqlJoinersDefaultsAndHashes()
     {
         Assert.Equal("AND", "a=1"._AND());
         Assert.Equal("", ""._OR());
@@ -164,7 +164,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V4_Log_WritesTheDaysFileInTheSitesLogFolder()
+    public void Log_WritesTheDaysFileInTheSitesLogFolder()
     {
         // As the host does, the application's folder is given to the AppDomain.
         AppDomain.CurrentDomain.SetData(".appPath", Path.GetTempPath());
@@ -190,7 +190,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V5_ObjectsAsJson()
+    public void ObjectsAsJson()
     {
         Assert.Equal("{\"a\":1}", new { a = 1, b = (string)null }._ToJson());
         Assert.Equal("{\"a\":1,\"b\":null}", new { a = 1, b = (string)null }._ToJson(true));
@@ -206,7 +206,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V5_V10_ObjectsAsUrlText_RoundTrip()
+    public void ObjectsAsUrlText_RoundTrip()
     {
         var filter = new Filter { Page = 2, Title = "a b", IsNew = true, From = new DateTime(2023, 2, 12, 13, 50, 0), To = null, Ids = new List<int> { 1, 2 }, Tags = new[] { "x y", "z" }, Colour = Colour.Green };
 
@@ -228,7 +228,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V5_ListsToStringsAndShuffled()
+    public void ListsToStringsAndShuffled()
     {
         var list = new List<Filter> { new Filter { Title = "a" }, new Filter(), new Filter { Title = "c" } };
         Assert.Equal(new List<string> { "a", "c" }, list._ToListString("Title"));
@@ -238,7 +238,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V6_ReadsRequestValuesOfAPage()
+    public void ReadsRequestValuesOfAPage()
     {
         var page = new Page();
         var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/p.aspx", "ID=5&n=7&s=abc&date=2024-03-01T10:00:00&bad=x"), new HttpResponse(TextWriter.Null));
@@ -264,7 +264,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V7_BoolCaptionsAndSqlValues()
+    public void BoolCaptionsAndSqlValues()
     {
         Assert.Equal("1", true._Sql_Value());
         Assert.Equal("NULL", ((bool?)null)._Sql_Value());
@@ -281,7 +281,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V8_FileTypesFromMimeAndName()
+    public void FileTypesFromMimeAndName()
     {
         Assert.Equal("png", "image/png"._File_GetExtension_ByMIME());
         Assert.Equal("mid", "audio/midi"._File_GetExtension_ByMIME());
@@ -294,7 +294,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V8_FilesAndImagesAreSaved()
+    public void FilesAndImagesAreSaved()
     {
         var folder = NewFolder();
         string png;
@@ -322,7 +322,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V8_ImageSave_GivesFalseWhenTheFileCannotBeWritten()
+    public void ImageSave_GivesFalseWhenTheFileCannotBeWritten()
     {
         Assert.False(new Bitmap(4, 4)._File_Image_Save("/proc/self\\melsavio.png"));
         Assert.False(new Bitmap(4, 4)._File_Image_Save("no-folder.png"));
@@ -330,7 +330,7 @@ public class ExtensionTests
     }
 
     [Fact]
-    public void V9_StringArraysAndLists()
+    public void StringArraysAndLists()
     {
         Assert.Equal("a,b", new[] { "a", "b" }._ToString(','));
         Assert.Equal("a - b", new[] { "a", "b" }._ToString(" - "));

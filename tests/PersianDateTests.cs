@@ -2,11 +2,11 @@ using P_DLL;
 using System;
 using Xunit;
 
-// P5: Persian dates.
+// Persian dates.
 public class PersianDateTests
 {
     [Fact]
-    public void P5_FromDateTime_GivesPersianDateTimeAndNames()
+    public void FromDateTime_GivesPersianDateTimeAndNames()
     {
         var date = new PersianDate(new DateTime(2023, 2, 12, 13, 50, 30));
 
@@ -19,7 +19,7 @@ public class PersianDateTests
     }
 
     [Fact]
-    public void P5_FromText_ReadsDateAndOptionalTime()
+    public void FromText_ReadsDateAndOptionalTime()
     {
         Assert.Equal(new DateTime(2023, 2, 12, 13, 50, 30), new PersianDate("1401/11/23 13:50:30").ToMiladi());
         Assert.Equal("00:00:00", new PersianDate(" 1402/05/12 ").ToStringTime());
@@ -35,20 +35,20 @@ public class PersianDateTests
     [InlineData("1402/13/01")]
     [InlineData("1402/aa/01")]
     [InlineData("1402/05/12 25:00:00")]
-    public void P5_IsPersianDate_RefusesBadText(string text)
+    public void IsPersianDate_RefusesBadText(string text)
     {
         Assert.False(PersianDate.IsPersianDate(text));
     }
 
     [Fact]
-    public void P5_IsPersianDate_AcceptsGoodText_AndNumbersAreChecked()
+    public void IsPersianDate_AcceptsGoodText_AndNumbersAreChecked()
     {
         Assert.True(PersianDate.IsPersianDate("1402/05/12 10:30:00"));
         Assert.Throws<Exception>(() => new PersianDate(1402, 7, 31, 0, 0, 0));
     }
 
     [Fact]
-    public void P5_IsKabiseh_AgreesWithTheDaysTheConstructorsAccept()
+    public void IsKabiseh_AgreesWithTheDaysTheConstructorsAccept()
     {
         Assert.True(new PersianDate(1408, 1, 1, 0, 0, 0).IsKabiseh);
         Assert.True(PersianDate.IsPersianDate("1408/12/30"));
@@ -57,7 +57,7 @@ public class PersianDateTests
     }
 
     [Fact]
-    public void P5_Month_PersainName_GivesErrorOutsideTheYear()
+    public void Month_PersainName_GivesErrorOutsideTheYear()
     {
         Assert.Equal("فروردین", PersianDate.Month_PersainName(1));
         Assert.Equal("اسفند", PersianDate.Month_PersainName(12));

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Net.Http;
 using Xunit;
 
-// W1–W5 over HTTP, against the site that test.sh starts (start.sh on MELSAVIO_PORT).
+// The site's pages over HTTP, against the site that test.sh starts (start.sh on MELSAVIO_PORT).
 public class SiteTests
 {
     static readonly string Site = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("MELSAVIO_PORT") ?? "8080") + "/";
@@ -55,7 +55,7 @@ public class SiteTests
     static readonly string FirstRun;
 
     [Fact]
-    public void W5_GetNews_StoresNumberedItemsOnce_AndListsEveryItem()
+    public void GetNews_StoresNumberedItemsOnce_AndListsEveryItem()
     {
         Assert.Contains("<li>8001</li><li>خبر یک</li>", FirstRun);
         Assert.Contains("بی شماره", FirstRun);
@@ -74,7 +74,7 @@ public class SiteTests
     }
 
     [Fact]
-    public void W1_News_GivesTheNewestFirst_WithTheirFields()
+    public void News_GivesTheNewestFirst_WithTheirFields()
     {
         var json = GetJson("news.aspx");
         var news = (JArray)json["message"];
@@ -95,7 +95,7 @@ public class SiteTests
     }
 
     [Fact]
-    public void W2_Befor_GivesThoseBeforeTheDate()
+    public void Befor_GivesThoseBeforeTheDate()
     {
         var news = (JArray)GetJson("news.aspx?fn=befor&date=2035-01-01T14:00:00")["message"];
 
@@ -105,7 +105,7 @@ public class SiteTests
     }
 
     [Fact]
-    public void W3_After_GivesAllAfterTheDate()
+    public void After_GivesAllAfterTheDate()
     {
         var news = (JArray)GetJson("news.aspx?fn=after&date=2035-01-01T14:00:00")["message"];
 
@@ -114,7 +114,7 @@ public class SiteTests
     }
 
     [Fact]
-    public void W4_Status_CountsThoseAfterTheDate_AndNeedsADate()
+    public void Status_CountsThoseAfterTheDate_AndNeedsADate()
     {
         Assert.Equal(2, (int)GetJson("news.aspx?fn=status&date=2035-01-01T00:00:00")["message"]);
 
